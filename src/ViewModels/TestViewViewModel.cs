@@ -2,8 +2,6 @@ using Client.Common.ViewModel;
 using Client.Controls;
 using Client.Controls.ViewModel;
 using Client.Modules.LoginV2.Views;
-using Client.Service;
-using Microsoft.Practices.Unity;
 using Prism.Interactivity.InteractionRequest;
 using System.Windows;
 

@@ -11,7 +11,6 @@ using Client.Common;
 using Client.Common.Base;
 using Client.Common.ViewModel;
 using Client.Controls.Base;
-using Client.Controls.Controls;
 using Client.EntityModels.Enums;
 using Client.EntityModels.Login;
 using Client.Modules.Components.Enums;
@@ -25,7 +24,6 @@ using Core.Modules.Model;
 using Core.Model;
 using Lib.Log;
 using NetRpc.Contract;
-using Client.MapModels;
 using Client.Service.WcfService;
 
 

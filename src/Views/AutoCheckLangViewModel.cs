@@ -1,9 +1,7 @@
-using Client.Base.RelayCommand;
 using Client.Common;
 using Client.Common.Base;
 using Client.Common.ViewModel;
 using Client.Controls.Base;
-using Client.EntityModels.ViewModels;
 using Client.Modules.LoginV2.ViewModels;
 using Client.Service.StaticService;
 using Client.Service.WcfService;
