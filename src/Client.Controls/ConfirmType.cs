@@ -1,0 +1,8 @@
+namespace Client.Controls
+{
+    public enum ConfirmType
+    {
+        OK,
+        OKCancel
+    }
+}
