@@ -342,6 +342,7 @@ namespace Client.Modules.LoginV2.Views
         {
             // new PathListBox
             var PathListBox = new PathListBox();
+            PathListBox.PreviewMouseDoubleClick += PathListBox_PreviewMouseDoubleClick;
 
             // Init PathListBox
             var start = 0.75 + index * MinAnglePercent;
