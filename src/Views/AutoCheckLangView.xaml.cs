@@ -25,20 +25,6 @@ namespace Client.Modules.LoginV2.Views
         {
             InitializeComponent();
 
-            #region IS UIDESIGN
-            // In the designer, DataContext and Init are skipped, because Init reads local storage
-            // and the cache.
-            if (!IsInDesignMode(this))
-            {
-                #region INIT DATACONTEXT
-                DataContext = this;
-                Loaded += AutoCheckLangView_Loaded;
-                Init();
-                #endregion
-            }
-            #endregion
-
-
             #region COMMANDS
             // The popup closes only after the display update has finished, including any server
             // detection.
@@ -87,6 +73,20 @@ namespace Client.Modules.LoginV2.Views
                         MessageBase.NotifyObject("SetDragLangEnd", arg);
                     }
                 });
+            #endregion
+
+            #region IS UIDESIGN
+            // Runs after the commands exist, because Init executes SetDisplayCommand.
+            // In the designer, DataContext and Init are skipped, because Init reads local storage
+            // and the cache.
+            if (!IsInDesignMode(this))
+            {
+                #region INIT DATACONTEXT
+                DataContext = this;
+                Loaded += AutoCheckLangView_Loaded;
+                Init();
+                #endregion
+            }
             #endregion
         }
 
