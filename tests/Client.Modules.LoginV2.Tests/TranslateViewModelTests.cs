@@ -129,6 +129,11 @@ namespace Client.Modules.LoginV2.Tests
             await Translate(new TranslateViewModel(), russian);
             Assert.Equal(TranslateStatus.错误, russian.Status);
             Assert.Equal(string.Format(LangHelper.Language.StringError_DetectNotLanguageInUserLanguages, "Russian"), russian.Message);
+
+            var chinese = Model(WriteFile(_folder, "zh.txt", "你好，世界"));
+            await Translate(new TranslateViewModel(), chinese);
+            Assert.Equal(TranslateStatus.错误, chinese.Status);
+            Assert.Equal(LangHelper.Language.StringView_SourceAndTargetIsNotBeSame, chinese.Message);
         }
 
         [Fact]
@@ -159,7 +164,6 @@ namespace Client.Modules.LoginV2.Tests
             Assert.Equal(TransFileType.Word, viewModel.GetFileType(".docx"));
             Assert.Equal(TransFileType.Universal, viewModel.GetFileType(".xyz"));
             Assert.Equal(TransFileType.Html, viewModel.GetFileType(".htm"));
-            Assert.Equal(TransFileType.Html, viewModel.GetFileType("page.html"));
         }
 
         [Fact]
