@@ -391,13 +391,13 @@ namespace Client.Modules.LoginV2.Views
                     LocalClientService.SetDicStrsTableData(TargetTextLangCodeString, TargetLang.LangCode);
                 }
                 else if (Langs.Any(x => x.LangCode == targettextlangcode)
-                    && targettextlangcode != sourcetextlangcode)
+                    && targettextlangcode != _sourceLang.LangCode)
                 {
                     TargetLang = Langs.First(x => x.LangCode == targettextlangcode);
                 }
                 else
                 {
-                    // Reached when the stored target is unknown or equals the stored source; the
+                    // Reached when the stored target is unknown or equals the chosen source; the
                     // first different language is chosen and persisted.
                     TargetLang = Langs.Where(x => x.LangCode != _sourceLang.LangCode).First();
                     LocalClientService.SetDicStrsTableData(TargetTextLangCodeString, TargetLang.LangCode);

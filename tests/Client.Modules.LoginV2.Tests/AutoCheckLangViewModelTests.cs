@@ -67,6 +67,12 @@ namespace Client.Modules.LoginV2.Tests
                 LocalClientService.GetDicStrsTableData(SourceKey),
                 LocalClientService.GetDicStrsTableData(TargetKey)
             });
+
+            var sameAsFallback = Start("TextCode", "fr", "en");
+
+            Assert.Equal("en", sameAsFallback.SourceLang.LangCode);
+            Assert.Equal("zh", sameAsFallback.TargetLang.LangCode);
+            Assert.Equal("zh", LocalClientService.GetDicStrsTableData(TargetKey));
         }
 
         [Fact]
