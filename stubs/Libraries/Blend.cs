@@ -12,6 +12,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 
+[assembly: XmlnsDefinition("http://schemas.microsoft.com/expression/2010/controls", "Microsoft.Expression.Controls")]
 [assembly: XmlnsDefinition("http://schemas.microsoft.com/expression/2010/drawing", "Microsoft.Expression.Shapes")]
 
 namespace Microsoft.Expression.Controls
@@ -31,12 +32,16 @@ namespace Microsoft.Expression.Controls
         private readonly RotateTransform _rotate = new RotateTransform();
         private readonly TranslateTransform _translate = new TranslateTransform();
 
+        public static readonly DependencyProperty LayoutPathsProperty =
+            DependencyProperty.Register("LayoutPaths", typeof(ObservableCollection<LayoutPath>), typeof(PathListBox));
+
         public PathListBox()
         {
             HorizontalAlignment = HorizontalAlignment.Center;
             VerticalAlignment = VerticalAlignment.Center;
             RenderTransformOrigin = new Point(0.5, 0.5);
             RenderTransform = new TransformGroup { Children = { _rotate, _translate } };
+            SetValue(LayoutPathsProperty, new ObservableCollection<LayoutPath>());
             LayoutPaths.CollectionChanged += (s, e) =>
             {
                 foreach (LayoutPath path in e.NewItems ?? new LayoutPath[0])
@@ -47,7 +52,7 @@ namespace Microsoft.Expression.Controls
             };
         }
 
-        public ObservableCollection<LayoutPath> LayoutPaths { get; } = new ObservableCollection<LayoutPath>();
+        public ObservableCollection<LayoutPath> LayoutPaths => (ObservableCollection<LayoutPath>) GetValue(LayoutPathsProperty);
 
         internal void Place()
         {
