@@ -209,6 +209,7 @@ namespace Client.Modules.LoginV2.ViewModels
            Percent = 0;
            BatchIndex = 1;
            FileTransType = FileTransType.None;
+           TranslateCompleteType = TranslateCompleteType.None;
            this.CornerType = CornerType.None;
            IsLastBatch = false;
            if (!isstart)

@@ -8,6 +8,7 @@ using Client.Common.Base;
 using Client.EntityModels.Enums;
 using Client.EntityModels.Login;
 using Client.Modules.Components.Enums;
+using Client.Modules.LoginV2.Enums;
 using Client.Modules.LoginV2.ViewModels;
 using Client.Service.StaticService;
 using Client.Service.WcfService;
@@ -70,12 +71,22 @@ namespace Client.Modules.LoginV2.Tests
                 Model(WriteFile(_folder, "c.txt", "three"))
             };
 
-            await Translate(new TranslateViewModel(), models);
+            var viewModel = new TranslateViewModel();
+            await Translate(viewModel, models);
 
             Assert.Equal(new[] { TranslateStatus.翻译完毕, TranslateStatus.错误, TranslateStatus.翻译完毕 }, models.Select(m => m.Status));
             Assert.False(string.IsNullOrEmpty(models[1].Message));
             Assert.True(File.Exists(models[2].TargetPath));
             Assert.Equal(Summary(2, 1, 0), host.Shown.Single().Notification.Content);
+
+            // The next batch starts its ring's complete type afresh, so the ring sees it finish.
+            var completeTypes = new List<TranslateCompleteType>();
+            viewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "TranslateCompleteType") completeTypes.Add(viewModel.TranslateCompleteType);
+            };
+            await Translate(viewModel, Model(WriteFile(_folder, "d.txt", "four")), Model(WriteFile(_folder, "e.txt", "five")));
+            Assert.Equal(new[] { TranslateCompleteType.None, TranslateCompleteType.MutilComplete }, completeTypes);
         }
 
         [Fact]
