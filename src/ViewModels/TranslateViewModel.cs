@@ -361,9 +361,9 @@ namespace Client.Modules.LoginV2.ViewModels
                 // Cancel() happen at most once per attempt.
                 if (!TranslateModel.CancellationTokenSource.IsCancellationRequested)
                 {
-                    TranslateModel.Status = TranslateStatus.取消中;
                     if (!TranslateModel.IsComplete)
                     {
+                        TranslateModel.Status = TranslateStatus.取消中;
                         Log.Info(TranslateModel.SourcePath + "-> Start Cancel!");
                         IsCompleteWhenCancelMulti = false;
                         TranslateModel.CancellationTokenSource.Cancel();
@@ -429,7 +429,7 @@ namespace Client.Modules.LoginV2.ViewModels
                             var var = string.Format(LangHelper.Language.StringMsg_CheckTranslateLangResult, flagName);
                             // Confirm returns before the user answers. The outer TranslateSingle
                             // can therefore finish, and the batch loop can move on, while this
-                            // retry is still pending.
+                            // retry is still pending, so the retry takes this call's own model.
                             RequestViewHelper.Confirm(var, async () =>
                             {
                                 LogRequest("TransAgain-> MergeTranslateFileAsync", "语言：" + flagName);
@@ -437,10 +437,10 @@ namespace Client.Modules.LoginV2.ViewModels
                                 // language as the source. The flag is turned back on only after
                                 // the nested TranslateSingle returns, so the retry itself runs
                                 // with detection off.
-                                TranslateModel.IsDetectSource = false;
-                                TranslateModel.SourceLang = exception.Detail.DetectedLanguageType.ToString();
-                                await TranslateSingle(TranslateModel);
-                                TranslateModel.IsDetectSource = true;
+                                _TranslateModel.IsDetectSource = false;
+                                _TranslateModel.SourceLang = exception.Detail.DetectedLanguageType.ToString();
+                                await TranslateSingle(_TranslateModel);
+                                _TranslateModel.IsDetectSource = true;
                             }, () =>
                             {
                                 HandleTransFailed();
@@ -927,7 +927,8 @@ namespace Client.Modules.LoginV2.ViewModels
                
                 Log.Info("CancelTranslate->cancelTokenSource.Cancel");
                 IsCanceling = true;
-                TranslateModel.Status = TranslateStatus.取消中;
+                if (!TranslateModel.IsComplete)
+                    TranslateModel.Status = TranslateStatus.取消中;
                 // Executing the command cancels only the current file. IsCanceling stops the batch
                 // loop before the next file.
                 TranslateModel.CancelCommand.Execute(TranslateModel);

@@ -136,6 +136,19 @@ namespace Client.Modules.LoginV2.Tests
             Assert.Null(refused.TargetPath);
             Assert.Equal("Canceled", HistorySince(history).Last().GetProperty("Status").GetString());
 
+            // The batch goes on while the prompt is open; the answer retries the file that asked.
+            var asked = Model(WriteFile(_folder, "ja3.txt", "こんにちは"));
+            var next = Model(WriteFile(_folder, "en3.txt", "Hello"));
+            using (var host = new DialogHost())
+            {
+                await Translate(new TranslateViewModel(), asked, next);
+                var (prompt, close) = host.Shown.First();
+                prompt.Confirmed = true;
+                close();
+                await WaitUntil(() => asked.Status == TranslateStatus.翻译完毕);
+            }
+            Assert.Equal("en", next.SourceLang);
+
             var russian = Model(WriteFile(_folder, "ru.txt", "Привет, мир"));
             await Translate(new TranslateViewModel(), russian);
             Assert.Equal(TranslateStatus.错误, russian.Status);
