@@ -36,8 +36,8 @@ namespace Client.Modules.LoginV2.Views
             // The codes are read before any assignment, because setting SourceLang to the old
             // target already swaps TargetLang to the old source. The second assignment then
             // normally changes nothing. Single throws if a code is absent or appears twice in
-            // Langs. The command is disabled while SourceLang is null, which includes after a
-            // failed auto-detection.
+            // Langs. The command is disabled while SourceLang or TargetLang is null, which includes
+            // after a failed auto-detection or a drag with a code outside Langs.
             LangExChangeCommand = new RelayCommand(() =>
             {
                 var scode = SourceLang.LangCode;
@@ -48,7 +48,7 @@ namespace Client.Modules.LoginV2.Views
                 SourceLang = Langs.Single(X => X.LangCode == tcode);
                 TargetLang = Langs.Single(X => X.LangCode == scode);
 
-            }, () => (SourceLang != null));
+            }, () => (SourceLang != null && TargetLang != null));
 
             ViewModelBase.MessageReceive("UpdateLangMenusMF"
                              , (arg) =>
@@ -502,9 +502,8 @@ namespace Client.Modules.LoginV2.Views
                 var sourcelangfromserver
                     = await this.ExecuteRequestTask(ClientManager.Proxy.GetTranslateTextsLangAsync(TransText)
                                                   , nameof(ClientManager.Proxy.GetTranslateTextsLangAsync));
-                // The match test compares the lowercased LangCode with the server result's string
-                // as given. The lookup below lowercases both sides.
-                if (Langs.Any(X => X.LangCode.ToLower() == sourcelangfromserver.ToString()))
+                // The match test and the lookup below both compare lowercased codes.
+                if (Langs.Any(X => X.LangCode.ToLower() == sourcelangfromserver.ToString().ToLower()))
                 {
                     Lib.Log.Log.Info("Auto Check-> ok ：" + sourcelangfromserver.ToString() + "->" + TransText);
                     var flagModel = Langs.FirstOrDefault(X => X.LangCode.ToLower() == sourcelangfromserver.ToString().ToLower());

@@ -137,14 +137,10 @@ namespace Client.Modules.LoginV2.Views
             set
             {
                 _AutoCheckType = value;
-                // TextCode is never persisted here, and no change notification is raised for it;
-                // callers that switch to TextCode rely on the following SourceLang assignment to
-                // persist the chosen code and refresh the display.
-                if (value != AutoCheckType.TextCode)
-                {
-                    LocalClientService.SetDicStrsTableData(AutoCheckTypeString, value.ToString());
-                    RaisePropertyChanged(nameof(AutoCheckType));
-                }
+                // Every mode is persisted, so a chosen source language (TextCode) is restored at the
+                // next start; the following SourceLang assignment persists the chosen code.
+                LocalClientService.SetDicStrsTableData(AutoCheckTypeString, value.ToString());
+                RaisePropertyChanged(nameof(AutoCheckType));
             }
         }
         private FlagModel _AutoCheckModel;
@@ -207,12 +203,12 @@ namespace Client.Modules.LoginV2.Views
             ExChangedLangCommand = new RelayCommand(() =>
             {
                 // Swaps both sides; with a null flag ExChange sets the source from the old target
-                // and the target from the old source. TargetLang is not checked by the can-execute
-                // and must be set.
+                // and the target from the old source. A drag can leave TargetLang null, so the
+                // can-execute checks it too.
                 ExChange(SourceLang.LangCode, TargetLang.LangCode, null);
             }, () =>
             {
-                return SourceLang != null && !string.IsNullOrEmpty(SourceLang.LangCode);
+                return SourceLang != null && !string.IsNullOrEmpty(SourceLang.LangCode) && TargetLang != null;
             });
             this.SetDisplayCommand = new RelayCommand(async (obj) =>
             {
@@ -467,7 +463,7 @@ namespace Client.Modules.LoginV2.Views
                 var sourcelangfromserver = await this.ExecuteRequestAsync(ClientManager.Proxy.GetTranslateTextsLangAsync(TransText), "GetTranslateTextsLangAsync");
                 Log.Info($"Auto Check-> GetTranslateTextsLangAsync：{sourcelangfromserver.ToString()}");
                 //从语言模型中去匹配
-                if (Langs.Any(X => X.LangCode.ToLower() == sourcelangfromserver.ToString()))
+                if (Langs.Any(X => X.LangCode.ToLower() == sourcelangfromserver.ToString().ToLower()))
                 {
                     Log.Info($"Auto Check-> ok ：{sourcelangfromserver.ToString()}->{TransText}");
                     var model = Langs.FirstOrDefault(X => X.LangCode.ToLower() == sourcelangfromserver.ToString().ToLower());
@@ -476,8 +472,8 @@ namespace Client.Modules.LoginV2.Views
                         // The detected code is written onto the shared AutoCheckModel instead of
                         // picking the entry from Langs, so the selection stays the auto-detect
                         // item and its display shows the detected language in brackets.
-                        AutoCheckModel.LangCode = sourcelangfromserver.ToString();
-                        AutoCheckModel.ImageUrl = sourcelangfromserver.ToString().ToImagePath(ImagePathType.Flag);
+                        AutoCheckModel.LangCode = model.LangCode;
+                        AutoCheckModel.ImageUrl = model.LangCode.ToImagePath(ImagePathType.Flag);
                         SourceLang = AutoCheckModel;
                         // Detection must never leave source and target equal; the target is moved
                         // to the first language that differs from the detected source.

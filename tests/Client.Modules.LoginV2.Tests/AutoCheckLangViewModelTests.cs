@@ -86,6 +86,11 @@ namespace Client.Modules.LoginV2.Tests
             Assert.Same(viewModel.Langs[2], viewModel.SourceLang);
             Assert.Equal("Japanese", viewModel.DisplayName);
             Assert.Equal("ja", LocalClientService.GetDicStrsTableData(SourceKey));
+
+            var restarted = new AutoCheckLangViewModel();
+            restarted.Init();
+            Assert.Equal(AutoCheckType.TextCode, restarted.AutoCheckType);
+            Assert.Equal("ja", restarted.SourceLang.LangCode);
         }
 
         [Fact]
@@ -131,6 +136,12 @@ namespace Client.Modules.LoginV2.Tests
             Assert.Equal("en", viewModel.TargetLang.LangCode);
             Assert.True(CacheService.Current.IsDragToTranslating);
             Assert.Contains(drag, ended);
+
+            // A target outside the user's languages leaves nothing to swap with.
+            drag.TargetCode = "fr";
+            MessageBase.NotifyObject("DragGetWordsToTranslate", drag);
+            Assert.Null(viewModel.TargetLang);
+            Assert.False(viewModel.ExChangedLangCommand.CanExecute(null));
 
             var language = LangHelper.Language;
             LangHelper.Language = new Language { StringLang_ja = "Nihongo" };
