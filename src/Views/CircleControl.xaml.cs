@@ -230,7 +230,8 @@ namespace Client.Modules.LoginV2.Views
 
         public void Move()
         {
-            // Currents must not be empty, otherwise First() throws.
+            // Once the last box has moved on, Currents is empty and there is nothing to move.
+            if (!Currents.Any()) return;
             RunToLeftBottom(Currents.First());
             AdjustOtherElements();
         }
@@ -243,8 +244,9 @@ namespace Client.Modules.LoginV2.Views
 
         private void SetDisplay()
         {
-            // A null or empty source leaves the current display and counts untouched.
-            if (ItemsSource == null || !ItemsSource.Any()) return;
+            // A null source leaves the current display and counts untouched. An empty one is
+            // shown empty and still subscribed, so items added later appear.
+            if (ItemsSource == null) return;
 
             // This counts the full source, even when only 7 items are shown.
             TotalCount = ItemsSource.Count();
@@ -307,6 +309,7 @@ namespace Client.Modules.LoginV2.Views
 
         private void Source_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            TotalCount = ItemsSource.Count();
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -320,8 +323,14 @@ namespace Client.Modules.LoginV2.Views
                     // IsToDel member, or the runtime binder throws.
                     dynamic Pathbox = e.OldItems[0];
                     Pathbox.IsToDel = true;
-                    // This assumes the index in the source and the index in Currents are the same.
-                    Currents.RemoveAt(e.OldStartingIndex);
+                    // The box is found by the item it shows, because source and Currents indices part
+                    // once front boxes have moved on. A queued item has no box yet.
+                    var removed = Currents.FirstOrDefault(x => (x.Items[0] as FrameworkElement).DataContext == e.OldItems[0]);
+                    if (removed != null)
+                    {
+                        Currents.Remove(removed);
+                        root.Children.Remove(removed);
+                    }
                     break;
                 case NotifyCollectionChangedAction.Move:
                     var pathListBox = Currents[e.OldStartingIndex];
@@ -329,7 +338,8 @@ namespace Client.Modules.LoginV2.Views
                     Currents.Insert(e.NewStartingIndex, pathListBox);
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    Currents.Clear();
+                    // root holds only the boxes. Reset also clears Completes and addedCount.
+                    Reset();
                     root.Children.Clear();
                     break;
             }
@@ -430,7 +440,7 @@ namespace Client.Modules.LoginV2.Views
         private void PathListBox_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var pathListBox = sender as PathListBox;
-            if (pathListBox != null)
+            if (pathListBox != null && Currents.Any())
             {
                 // This always finishes the front box, whichever box was double-clicked.
                 RunToLeftBottom(Currents.First());
@@ -495,7 +505,9 @@ namespace Client.Modules.LoginV2.Views
             // consistent.
             var elements = Currents.Skip(1).Take(Currents.Count - 1);
 
-            if (elements.Any())
+            // The front box leaves Currents even when it is the last one, so it is never
+            // completed twice.
+            if (Currents.Any())
             {
                 elements.ToList().ForEach(el =>
                 {
@@ -571,6 +583,9 @@ namespace Client.Modules.LoginV2.Views
             DependencyProperty.Register("ItemsSource", typeof(IEnumerable<object>), typeof(CircleControl),
                 new PropertyMetadata(null, (s, e) =>
                 {
+                    // The old source is let go, so only the current one moves the boxes.
+                    if (s is CircleControl control && e.OldValue is INotifyCollectionChanged oldSource)
+                        oldSource.CollectionChanged -= control.Source_CollectionChanged;
                     // A null value is ignored, so clearing ItemsSource keeps the boxes that are
                     // already on screen.
                     if (s is CircleControl ct && e.NewValue != null)
