@@ -320,19 +320,19 @@ namespace Client.Modules.LoginV2.ViewModels
             // When any file did not finish, a summary of finished, failed and cancelled counts is
             // shown. For example, 5 files with 3 done, 1 error and 1 cancelled give the arguments
             // (3, 1, 1).
-            var ret = RequestTranslateModels.All(X => X.Status == TranslateStatus.翻译完毕);
+            var isAllTranslated = RequestTranslateModels.All(X => X.Status == TranslateStatus.翻译完毕);
             if (!IsHasFile)
             {
                 CacheService.Current.UIEdgeType = EdgeType.Menu;
             }
            
 
-            if (!ret)
+            if (!isAllTranslated)
             {
-               var all = RequestTranslateModels.Count(X => X.Status == TranslateStatus.已取消);
-               var ended = RequestTranslateModels.Count(X => X.Status == TranslateStatus.错误);
+               var canceled = RequestTranslateModels.Count(X => X.Status == TranslateStatus.已取消);
+               var failed = RequestTranslateModels.Count(X => X.Status == TranslateStatus.错误);
                var ok = RequestTranslateModels.Count(X => X.Status == TranslateStatus.翻译完毕);
-              var msg = string.Format(LangHelper.Language.StringCode_Successed, ok, ended, all);
+              var msg = string.Format(LangHelper.Language.StringCode_Successed, ok, failed, canceled);
                 RequestViewHelper.Info(msg);
             }
         }
@@ -345,9 +345,9 @@ namespace Client.Modules.LoginV2.ViewModels
             PrismAsyncHelper.DelayAction(() => { ShowSplitMessage = false; }, 10);
         }
 
-        private async Task TranslateSingle(TranslateModel _TranslateModel)
+        private async Task TranslateSingle(TranslateModel translateModel)
         {
-             TranslateModel = _TranslateModel;
+             TranslateModel = translateModel;
              TranslateModel.IsComplete = false;
           
             NotifyFileTranslate(NotifyFileTranslateType.FilesTranslate_StartFilesModelInMulti, TranslateModel);
@@ -426,21 +426,21 @@ namespace Client.Modules.LoginV2.ViewModels
                         }
                         else if (TranslateModel.IsCountinueTransWhenDetectSourceWrong && exception.Detail.DetectedLanguageType.ToString() != TranslateModel.TargetLang)
                         {
-                            var var = string.Format(LangHelper.Language.StringMsg_CheckTranslateLangResult, flagName);
+                            var msg = string.Format(LangHelper.Language.StringMsg_CheckTranslateLangResult, flagName);
                             // Confirm returns before the user answers. The outer TranslateSingle
                             // can therefore finish, and the batch loop can move on, while this
                             // retry is still pending, so the retry takes this call's own model.
-                            RequestViewHelper.Confirm(var, async () =>
+                            RequestViewHelper.Confirm(msg, async () =>
                             {
                                 LogRequest("TransAgain-> MergeTranslateFileAsync", "语言：" + flagName);
                                 // The retry turns off source detection and forces the detected
                                 // language as the source. The flag is turned back on only after
                                 // the nested TranslateSingle returns, so the retry itself runs
                                 // with detection off.
-                                _TranslateModel.IsDetectSource = false;
-                                _TranslateModel.SourceLang = exception.Detail.DetectedLanguageType.ToString();
-                                await TranslateSingle(_TranslateModel);
-                                _TranslateModel.IsDetectSource = true;
+                                translateModel.IsDetectSource = false;
+                                translateModel.SourceLang = exception.Detail.DetectedLanguageType.ToString();
+                                await TranslateSingle(translateModel);
+                                translateModel.IsDetectSource = true;
                             }, () =>
                             {
                                 HandleTransFailed();
@@ -523,13 +523,12 @@ namespace Client.Modules.LoginV2.ViewModels
         private void TransComplete(string targetPath, string sourcePath)
         {
             TranslateModel.IsSplit = false;
-            var p = targetPath;
             LogResult($"MergeTranslateFileAsync", $"targetPath :{targetPath}");
 
-            TransFileType fileType = GetFileType(Path.GetExtension(p).ToLower());
+            TransFileType fileType = GetFileType(Path.GetExtension(targetPath).ToLower());
             MessageBase.NotifyObject("UpdateTranslateFileType", fileType);
             MessageBase.NotifyObject("UpdateTranslatePercent", fileType.ToString());
-            MessageBase.NotifyObject("UpdateTranslateFileName", p);
+            MessageBase.NotifyObject("UpdateTranslateFileName", targetPath);
             MessageBase.Notify("UpdateLeftWordsCount");
             MessageBase.Notify("UpdateFileLibs");
             MessageBase.Notify("ToMenuUI");
@@ -812,11 +811,11 @@ namespace Client.Modules.LoginV2.ViewModels
             var isEncrpt = CacheService.Current.IsOffVersion && CacheService.Current.OffType == OffType.EncrptFile;
             string targetDir = string.Empty;
             bool isSaveWithSourseLocation = false;
-            var strings = LocalClientService.GetDicStrsTableData("IsSourceFileLocation");
-            if (!string.IsNullOrEmpty(strings))
+            var sourceFileLocationSetting = LocalClientService.GetDicStrsTableData("IsSourceFileLocation");
+            if (!string.IsNullOrEmpty(sourceFileLocationSetting))
             {
                 // bool.Parse throws if the stored setting is not "True" or "False", ignoring case.
-                isSaveWithSourseLocation = bool.Parse(strings);
+                isSaveWithSourseLocation = bool.Parse(sourceFileLocationSetting);
             }
             Log.Info("IsSourceFileLocation->" + isSaveWithSourseLocation);
             if (isSaveWithSourseLocation)
