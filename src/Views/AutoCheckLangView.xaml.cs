@@ -543,7 +543,6 @@ namespace Client.Modules.LoginV2.Views
         /// </summary>
         public async void Init()
         {
-            var name = Name;
             // The flag view stores its mode and languages under separate keys, so the two pickers
             // remember their choices independently. Init runs again whenever IsDisplayWithFlag
             // changes, to pick up these keys.
@@ -588,20 +587,20 @@ namespace Client.Modules.LoginV2.Views
                 var sourcetextlangcode = LocalClientService.GetDicStrsTableData(SourceTextLangCodeString);
                 var targettextlangcode = LocalClientService.GetDicStrsTableData(TargetTextLangCodeString);
 
-                FlagModel _SourceLang;
+                FlagModel sourceLang;
                 if (string.IsNullOrEmpty(sourcetextlangcode))
                 {
-                    _SourceLang = Langs.First();
+                    sourceLang = Langs.First();
                 }
                 else
                 {
                     if (Langs.Any(x => x.LangCode == sourcetextlangcode))
                     {
-                        _SourceLang = Langs.First(x => x.LangCode == sourcetextlangcode);
+                        sourceLang = Langs.First(x => x.LangCode == sourcetextlangcode);
                     }
                     else
                     {
-                        _SourceLang = Langs.First();
+                        sourceLang = Langs.First();
                     }
                 }
 
@@ -609,7 +608,7 @@ namespace Client.Modules.LoginV2.Views
                 // cases: there is no stored target code, or the stored code is not in Langs.
                 if (string.IsNullOrEmpty(targettextlangcode) && targettextlangcode != sourcetextlangcode)
                 {
-                    TargetLang = Langs.Where(x => x.LangCode != _SourceLang.LangCode).First();
+                    TargetLang = Langs.Where(x => x.LangCode != sourceLang.LangCode).First();
                 }
                 else
                 {
@@ -619,12 +618,12 @@ namespace Client.Modules.LoginV2.Views
                     }
                     else
                     {
-                        TargetLang = Langs.Where(x => x.LangCode != _SourceLang.LangCode).First();
+                        TargetLang = Langs.Where(x => x.LangCode != sourceLang.LangCode).First();
                     }
                 }
                 // Both codes are written back, so any fallback chosen above becomes the remembered
                 // choice.
-                LocalClientService.SetDicStrsTableData(SourceTextLangCodeString, _SourceLang.LangCode);
+                LocalClientService.SetDicStrsTableData(SourceTextLangCodeString, sourceLang.LangCode);
                 LocalClientService.SetDicStrsTableData(TargetTextLangCodeString, TargetLang.LangCode);
                 // TargetLang is already set when the display command sets SourceLang. This lets
                 // the SourceLang callback move the target away if both are equal.
@@ -634,7 +633,7 @@ namespace Client.Modules.LoginV2.Views
                         SetDisplayCommand.Execute("AutoCheck");
                         break;
                     case AutoCheckType.TextCode:
-                        SetDisplayCommand.Execute(_SourceLang);
+                        SetDisplayCommand.Execute(sourceLang);
                         break;
                 }
             }

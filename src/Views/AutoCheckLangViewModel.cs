@@ -353,7 +353,7 @@ namespace Client.Modules.LoginV2.Views
             var langs = await GetUserFlagsWithAll();
             Langs = new ObservableCollection<FlagModel>(langs);
 
-            FlagModel _sourceLang = null;
+            FlagModel sourceLang = null;
             // At least two languages are needed so a target that differs from the source always
             // exists.
             if (Langs != null && Langs.Any() && Langs.Count >= 2)
@@ -364,17 +364,17 @@ namespace Client.Modules.LoginV2.Views
                 if (string.IsNullOrEmpty(sourcetextlangcode))//数据为空，默认发送第一个
                 {
 
-                    _sourceLang = Langs.First();
-                    LocalClientService.SetDicStrsTableData(SourceTextLangCodeString, _sourceLang.LangCode);
+                    sourceLang = Langs.First();
+                    LocalClientService.SetDicStrsTableData(SourceTextLangCodeString, sourceLang.LangCode);
                 }
                 else if (Langs.Any(x => x.LangCode == sourcetextlangcode))//数据不为空，本地存储的值就是需要的值
                 {
-                    _sourceLang = Langs.First(x => x.LangCode == sourcetextlangcode);
+                    sourceLang = Langs.First(x => x.LangCode == sourcetextlangcode);
                 }
                 else//数据不为空，本地存储的不是需要的值
                 {
-                    _sourceLang = Langs.First();
-                    LocalClientService.SetDicStrsTableData(SourceTextLangCodeString, _sourceLang.LangCode);
+                    sourceLang = Langs.First();
+                    LocalClientService.SetDicStrsTableData(SourceTextLangCodeString, sourceLang.LangCode);
                 }
 
                 // 目标语言值检查：为空，不相同的目标语言值为此时需要存储的值，相同的目标语言为第一个不同的语言值为目标值
@@ -383,11 +383,11 @@ namespace Client.Modules.LoginV2.Views
                 {
                     // An empty stored target is replaced by the first language other than the
                     // source and persisted.
-                    TargetLang = Langs.Where(x => x.LangCode != _sourceLang.LangCode).First();
+                    TargetLang = Langs.Where(x => x.LangCode != sourceLang.LangCode).First();
                     LocalClientService.SetDicStrsTableData(TargetTextLangCodeString, TargetLang.LangCode);
                 }
                 else if (Langs.Any(x => x.LangCode == targettextlangcode)
-                    && targettextlangcode != _sourceLang.LangCode)
+                    && targettextlangcode != sourceLang.LangCode)
                 {
                     TargetLang = Langs.First(x => x.LangCode == targettextlangcode);
                 }
@@ -395,16 +395,16 @@ namespace Client.Modules.LoginV2.Views
                 {
                     // Reached when the stored target is unknown or equals the chosen source; the
                     // first different language is chosen and persisted.
-                    TargetLang = Langs.Where(x => x.LangCode != _sourceLang.LangCode).First();
+                    TargetLang = Langs.Where(x => x.LangCode != sourceLang.LangCode).First();
                     LocalClientService.SetDicStrsTableData(TargetTextLangCodeString, TargetLang.LangCode);
                 }
             }
-            // When Langs has fewer than two entries _sourceLang stays null, so this branch needs
+            // When Langs has fewer than two entries sourceLang stays null, so this branch needs
             // at least two languages.
             if (!IsInitAutoCheck) //如果不是顶级
             {
                 AutoCheckType = AutoCheckType.TextCode;
-                SourceLang = _sourceLang;
+                SourceLang = sourceLang;
                 SourceLang.IsSourceChecked = true;
             }
             else
@@ -479,10 +479,10 @@ namespace Client.Modules.LoginV2.Views
                         // to the first language that differs from the detected source.
                         if (SourceLang.LangCode == TargetLang.LangCode)
                         {
-                            var TargetSourceCode = Langs.First(x => x.LangCode != SourceLang.LangCode).LangCode;
+                            var newTargetCode = Langs.First(x => x.LangCode != SourceLang.LangCode).LangCode;
                             // Passing true only replaces TargetLang with the first argument, the
                             // first Langs entry whose code differs from the source.
-                            ExChange(TargetSourceCode, SourceLang.LangCode, true);
+                            ExChange(newTargetCode, SourceLang.LangCode, true);
                         }
                     }
                     else
