@@ -147,14 +147,11 @@ namespace Client.Modules.LoginV2.Views
 
         private void FinishedSingle(FrameworkElement el, Vector offset, Action Complete)
         {
-            var mainWindow = Application.Current.MainWindow;
-            var x = offset.X;
-            var y = offset.Y;
             var storyboard = new Storyboard();
 
             var DoubleAnimationUsingKeyFrames = AnimationHelper.BuildDoubleAni();
             DoubleAnimationUsingKeyFrames.KeyFrames.Add(
-                AnimationHelper.BuildEasingDoubleKeyFrame(0.5, x));
+                AnimationHelper.BuildEasingDoubleKeyFrame(0.5, offset.X));
             // The element's RenderTransform must be a TransformGroup whose fourth child, [3], is a
             // TranslateTransform. ELL and gr are both declared that way.
             Storyboard.SetTarget(el, DoubleAnimationUsingKeyFrames);
@@ -166,7 +163,7 @@ namespace Client.Modules.LoginV2.Views
 
             var DoubleAnimationUsingKeyFramesY = AnimationHelper.BuildDoubleAni();
             DoubleAnimationUsingKeyFramesY.KeyFrames.Add(
-                AnimationHelper.BuildEasingDoubleKeyFrame(0.5, y));
+                AnimationHelper.BuildEasingDoubleKeyFrame(0.5, offset.Y));
             Storyboard.SetTarget(el, DoubleAnimationUsingKeyFramesY);
             Storyboard.SetTargetProperty(DoubleAnimationUsingKeyFramesY,
                 new PropertyPath(
@@ -288,7 +285,7 @@ namespace Client.Modules.LoginV2.Views
             // 0.0625 < 0.07, so only the first 7 are laid out and the rest wait for
             // AdjustOtherElements to pull them in.
             if (0.5 / ItemCount < MinAnglePercent)
-                Source = ItemsSource.Take((int) Math.Floor(0.5 / MinAnglePercent));
+                Source = ItemsSource.Take(MaxItemCount);
 
             // The index comes from the full list, so the first occurrence wins for duplicate
             // items. ModifyType.Reset adds no start frame, so each box animates from its current
@@ -321,15 +318,15 @@ namespace Client.Modules.LoginV2.Views
                 case NotifyCollectionChangedAction.Remove:
                     // Removed items are accessed dynamically. Each one must expose a settable
                     // IsToDel member, or the runtime binder throws.
-                    dynamic Pathbox = e.OldItems[0];
-                    Pathbox.IsToDel = true;
+                    dynamic removedItem = e.OldItems[0];
+                    removedItem.IsToDel = true;
                     // The box is found by the item it shows, because source and Currents indices part
                     // once front boxes have moved on. A queued item has no box yet.
-                    var removed = Currents.FirstOrDefault(x => (x.Items[0] as FrameworkElement).DataContext == e.OldItems[0]);
-                    if (removed != null)
+                    var removedBox = Currents.FirstOrDefault(x => (x.Items[0] as FrameworkElement).DataContext == e.OldItems[0]);
+                    if (removedBox != null)
                     {
-                        Currents.Remove(removed);
-                        root.Children.Remove(removed);
+                        Currents.Remove(removedBox);
+                        root.Children.Remove(removedBox);
                     }
                     break;
                 case NotifyCollectionChangedAction.Move:
